@@ -122,14 +122,16 @@ namespace sortvectorentities
         {
             int i = 0;
             MMF mo = new MMF();
-            // The first read only finds the length token before the first space. The second read
-            // adds that token's length to dataSize so the prefix does not cut the data short, e.g.
-            // "4096 ..." reads 4096 + 4.
-            StringBuilder sb = new StringBuilder(mo.readMMF(30));
-            var tempSB = sb.ToString().Split(' ');
-            string msize = tempSB[0];
+            // The text is "<dataSize> <data>" after BinaryWriter's length prefix, a byte for each 7
+            // bits of the byte count, which can read as any character, a space too. So the bytes
+            // to read come from dataSize, and the data starts after "<dataSize> ", e.g. "4096 ..."
+            // reads 2 + 5 + 4096.
+            string msize = dataSize + " ";
             int sizeLen = msize.Length;
-            sb = new StringBuilder(mo.readMMF(dataSize+ sizeLen));
+            for (int byteCount = sizeLen + dataSize; byteCount > 0; byteCount >>= 7)
+                sizeLen++;
+            string text = mo.readMMF(dataSize + sizeLen);
+            StringBuilder sb = new StringBuilder(text.Substring(text.IndexOf(msize) + msize.Length));
             sb = sb.Replace(",,", ",");
             var td = sb.ToString().Split(',');
 
@@ -220,7 +222,7 @@ namespace sortvectorentities
             {
                 // A record is a tag followed by X1, Y1, X2, Y2. Its tokens are blanked so they are
                 // not copied again with the leftover entities below. Together with loc++ the
-                // cursor moves six tokens past the tag.
+                // cursor moves five tokens, to the next record's tag.
                 if (entities[loc].Contains("Line"))
                 {
                     line ln = new line(0, 0, 0, 0);
@@ -237,7 +239,7 @@ namespace sortvectorentities
                     computeExtents(ref ln);
                     geom.Add(g, ln);
                     
-                    loc += 5;
+                    loc += 4;
                     
                     g++;
                 }
@@ -288,7 +290,7 @@ namespace sortvectorentities
                 {
                     if(isFirst == true)
                     {
-                        if (entities[i + 5].Contains("Polyline"))
+                        if (i + 5 < x && entities[i + 5].Contains("Polyline"))
                         i += 5;
                         i++;
                         x2 = float.Parse(entities[i]);
@@ -409,8 +411,9 @@ namespace sortvectorentities
             deleteList.Clear();
             while(z2<x)
             {
-                // Second pass: equal consecutive points are removed. If the pair sits between two
-                // markers, the zero-length polyline is dropped together with its following marker.
+                // Second pass: equal consecutive points are removed, stepping a point (two tokens)
+                // at a time and one token over a marker. If the pair sits between two markers, the
+                // zero-length polyline is dropped together with its following marker.
                 if(ares[z2] == ares[z2+2] && ares[z2+1] == ares[z2+3])
                 {
                     if (z2 > 0 && ares[z2 - 1] == ares[z2 + 4] && ares[z2-1] == "Polyline")
@@ -427,7 +430,7 @@ namespace sortvectorentities
                         deleteList.Add(z2 + 1);
                     }
                 }
-                z2++;
+                z2 += ares[z2] == "Polyline" ? 1 : 2;
             }
         
             z2 = 0;
@@ -437,6 +440,55 @@ namespace sortvectorentities
             }
             return ares.ToArray();
          }
+        /// <summary>
+        /// Chains the segments: each group holds segments that each start where the one before
+        /// ends, a segment reversed with swap when its other end is the one that meets. The
+        /// meeting segments are found through an RBush of the end points.
+        /// </summary>
+        public static SortedDictionary<int, line> orderLineSegments(SortedList<int, line> geom)
+        {
+            RBush<vPoint> tree = new RBush<vPoint>();
+            foreach (var kv in geom)
+            {
+                tree.Insert(new vPoint(kv.Value.X1, kv.Value.Y1, kv.Value.X1, kv.Value.Y1) { key = kv.Key });
+                tree.Insert(new vPoint(kv.Value.X2, kv.Value.Y2, kv.Value.X2, kv.Value.Y2) { key = kv.Key });
+            }
+            HashSet<int> used = new HashSet<int>();
+            Dictionary<int, List<line>> groups = new Dictionary<int, List<line>>();
+            foreach (int key in geom.Keys)
+            {
+                if (!used.Add(key))
+                    continue;
+                List<line> chain = new List<line> { geom[key] };
+                // First the chain grows at its end, then at its start.
+                for (int atStart = 0; atStart < 2; atStart++)
+                {
+                    while (true)
+                    {
+                        line tip = atStart == 0 ? chain[chain.Count - 1] : chain[0];
+                        Envelope meet = atStart == 0 ? new Envelope(tip.X2, tip.Y2, tip.X2, tip.Y2) : new Envelope(tip.X1, tip.Y1, tip.X1, tip.Y1);
+                        int next = tree.Search(meet).Select(p => p.key).Where(k => !used.Contains(k)).DefaultIfEmpty(-1).First();
+                        if (next < 0)
+                            break;
+                        used.Add(next);
+                        if (atStart == 0)
+                        {
+                            chain.Add(geom[next]);
+                            if (!(chain[chain.Count - 1] == tip))
+                                swap(ref chain, chain.Count - 1);
+                        }
+                        else
+                        {
+                            chain.Insert(0, geom[next]);
+                            if (!(tip == chain[0]))
+                                swap(ref chain, 0);
+                        }
+                    }
+                }
+                groups[key] = chain;
+            }
+            return thisIsaTempListToDictionary(groups);
+        }
         /// <summary>
         /// Flattens each group onto consecutive keys. After every group a NaN line is placed as a
         /// break marker.
@@ -466,9 +518,9 @@ namespace sortvectorentities
         /// </summary>
         public static string[] thisIsaTempFunctionToString(SortedDictionary<int, line> geometry)
         {
-            string[] iAmTheNeedle = new string[geometry.Count * 10];
+            string[] iAmTheNeedle = new string[geometry.Count * 10 + 1];
             // The output always begins with a marker, even though key 0 leaves its tag slot
-            // unwritten.
+            // unwritten; with no line at all that marker is the only token, dropped below.
             iAmTheNeedle[0] = "Polyline";
             foreach (var o in geometry.Keys)
             {
