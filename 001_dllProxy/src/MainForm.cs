@@ -106,6 +106,10 @@ namespace dllProxy
                 {
                     Console.WriteLine("quitting............");
                     FreeLibrary(ptrDllHandle);
+                    // The peer closed its end to mark the end of the request, so the reply goes
+                    // over a fresh connection, as the datacreated replies do.
+                    pipe.Close();
+                    pipe = new NamedPipeClientStream(pipeName);
                     pipe.Connect();
                     // The byte count is chars times 2 because Encoding.Unicode is UTF-16.
                     pipe.Write(Encoding.Unicode.GetBytes(" quitting"), 0, " quitting".Length * 2);
