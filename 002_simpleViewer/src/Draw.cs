@@ -1042,7 +1042,7 @@ namespace simpleViewer
                 g.DrawImage(bezierPartialImage, new Point(0, 0));
             }
 
-            Dictionary<string, bool> flipProxies = MainForm.getVFlipDictionary();
+            Dictionary<string, bool> flipProxies = Form1.getVFlipDictionary();
 
 
             pb.Image = tempInitialBmp;
@@ -1066,7 +1066,8 @@ namespace simpleViewer
         
         /// <summary>
         /// With clearAll, every pixel becomes fully transparent. Otherwise, pixels with red 245
-        /// become transparent WhiteSmoke, pixels with red 0 become opaque black, and everything
+        /// become transparent WhiteSmoke, pixels with red 0 become opaque black unless they are
+        /// fully transparent (libgdiplus reads a transparent pixel as 0,0,0,0), and everything
         /// else becomes transparent. The branch that tests green 255 with red 0 can never be
         /// reached, because red 0 is handled earlier.
         /// </summary>
@@ -1093,7 +1094,7 @@ namespace simpleViewer
                         else if ((pointCol.R == 245))
                         bmpProcess.setPixel(ix, iy, 0, 245, 245, 245);   //WhiteSmoke
 
-                        else if(pointCol.R==0)
+                        else if(pointCol.R==0 && pointCol.A!=0)
                             bmpProcess.setPixel(ix, iy, 255, 0, 0, 0);
 
                         else  if ((pointCol.G == 255) && (pointCol.R == 0))

@@ -135,20 +135,21 @@ namespace simpleViewer
                     {
                         if (nodeInnerText.ToString().Length > 0)
                         {
+                            // The words buttonOK writes (Font.Style.ToString()); the size stays as read.
                             string fStyle = nodeInnerText.ToString();
-                            if (fStyle == "regular")
+                            if (fStyle == "Regular")
                             {
-                                Font fnt = new Font(txtAnnotate.Font.FontFamily, float.Parse(nodeInnerText), FontStyle.Regular);
+                                Font fnt = new Font(txtAnnotate.Font.FontFamily, txtAnnotate.Font.Size, FontStyle.Regular);
                                 txtAnnotate.Font = fnt;
                             }
-                            if (fStyle == "italic")
+                            if (fStyle == "Italic")
                             {
-                                Font fnt = new Font(txtAnnotate.Font.FontFamily, float.Parse(nodeInnerText), FontStyle.Italic);
+                                Font fnt = new Font(txtAnnotate.Font.FontFamily, txtAnnotate.Font.Size, FontStyle.Italic);
                                 txtAnnotate.Font = fnt;
                             }
-                            if (fStyle == "bold")
+                            if (fStyle == "Bold")
                             {
-                                Font fnt = new Font(txtAnnotate.Font.FontFamily, float.Parse(nodeInnerText), FontStyle.Bold);
+                                Font fnt = new Font(txtAnnotate.Font.FontFamily, txtAnnotate.Font.Size, FontStyle.Bold);
                                 txtAnnotate.Font = fnt;
                             }
                         }

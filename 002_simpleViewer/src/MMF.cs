@@ -128,6 +128,18 @@ namespace simpleViewer
             }
         }     //read from mmap
 
+        /// <summary>
+        /// Reads the string that writeMMF(StringBuilder) wrote, its length prefix decoded, so the
+        /// bytes left past it from an earlier, longer write are not read.
+        /// </summary>
+        public string readMMFString()
+        {
+            using (var mmf = MemoryMappedFile.CreateFromFile(mmapFile))
+            using (var mmfStream = mmf.CreateViewStream())
+            using (var br = new BinaryReader(mmfStream))
+                return br.ReadString();
+        }
+
         public void writeMMF(StringBuilder sbValue)
         {
             string writeString = sbValue.ToString();

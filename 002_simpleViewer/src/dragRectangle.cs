@@ -307,4 +307,15 @@ namespace simpleViewer
 
 
      }
+
+    /// <summary>
+    /// Raised by dragRectangle on release: brect is the press point with the signed width and height
+    /// of the drag, X and Y the release point.
+    /// </summary>
+    public class boundingRectEvent : EventArgs
+    {
+        public Rectangle brect;
+        public int X;
+        public int Y;
+    }
 }

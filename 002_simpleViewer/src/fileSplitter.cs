@@ -77,7 +77,7 @@ namespace simpleViewer
                     if (i > lowerLimit && ch < this.totalLength && this.entities.Any(this.reducedFileString[ch].Contains)
                         )
                     {
-                        this.chunkedEnities[j] = this.reducedFileString.Skip(count).Take(i + this.chunkSize * j).ToList<string>();
+                        this.chunkedEnities[j] = this.reducedFileString.Skip(count).Take(i).ToList<string>();
                         // Adds the lines not taken, so the next chunk starts at the shape line
                         // itself.
                         offset = offset + (this.chunkSize - i);

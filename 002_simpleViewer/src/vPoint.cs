@@ -11,6 +11,16 @@ namespace simpleViewer
             _envelope = new Envelope(minX, minY, maxX, maxY);
         }
 
+        public ref readonly Envelope Envelope => ref _envelope;
+
+        /// <summary>
+        /// Orders by the envelope: MinX, then MinY, MaxX and MaxY.
+        /// </summary>
+        public int CompareTo(vPoint other)
+        {
+            return (_envelope.MinX, _envelope.MinY, _envelope.MaxX, _envelope.MaxY).CompareTo((other._envelope.MinX, other._envelope.MinY, other._envelope.MaxX, other._envelope.MaxY));
+        }
+
         public bool Equals(vPoint other)
         {
             // Compares envelopes with ==, so two points are equal when their boxes match, not only
