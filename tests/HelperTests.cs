@@ -1,0 +1,89 @@
+using System.Diagnostics;
+using System.IO.Pipes;
+using System.Text;
+using simpleViewer;
+using Xunit;
+
+public class DllProxyTests
+{
+    [Fact]
+    public void answersFilepathPaneldimensionsAndQuit()
+    {
+        string path = Helpers.sampleDxf();
+        using (NamedPipeServerStream pipe = new NamedPipeServerStream("__dll_proxy_pipe"))
+        {
+            Process proxy = Helpers.start("dllProxy.exe", "dxfreader.dll");
+
+            Assert.Equal(" datacreated", Helpers.request(pipe, "filepath " + path + ",0,0,800,600"));
+            // Extents 0..55 fitted into 800x600: scale 600 / 55, the lowest and leftmost point at
+            // the rectangle's left and top.
+            string records = "Line,0,0,10,0,Line,10,10,10,0,Line,20,20,30,30,Circle,50,50,5,Arc,0,90,2.5,40,10,Bezier,0,40,5,45,10,35,15,40,";
+            Assert.Equal("15 10.90909091,0,0 " + records.Length + " " + records, new MMF().readMMFString());
+
+            Assert.Equal(" datacreated", Helpers.request(pipe, "paneldimensions 0,0,400,300"));
+            Assert.Equal("15 5.454545455,0,0", new MMF().readMMFString());
+
+            Assert.Equal(" quitting", Helpers.request(pipe, "quit"));
+            Assert.True(proxy.WaitForExit(10000));
+        }
+    }
+}
+
+public class SortTests
+{
+    static string sort(string records)
+    {
+        new MMF().writeMMF(new StringBuilder(records.Length + " " + records));
+        Helpers.call(Helpers.sorter, "sortEntities", records.Length);
+        return new MMF().readMMFString();
+    }
+
+    [Fact]
+    public void sortsOnceThenQuits()
+    {
+        using (NamedPipeServerStream pipe = new NamedPipeServerStream("__vector_sort_pipe"))
+        {
+            string records = "Line,0,0,10,0,Line,20,0,10,0,Polyline,5,5,6,6,7,5,";
+            new MMF().writeMMF(new StringBuilder(records.Length + " " + records));
+            Process sorter = Helpers.start("sortvectorentities.exe", "");
+            Assert.Equal(" datacreated", Helpers.request(pipe, "sort " + records.Length));
+            Assert.True(sorter.WaitForExit(10000));
+            Assert.Equal("45 Polyline,0,0,10,0,20,0,Polyline,5,5,6,6,7,5,", new MMF().readMMFString());
+
+            sorter = Helpers.start("sortvectorentities.exe", "");
+            Assert.Equal(" quitting", Helpers.request(pipe, "quit"));
+            Assert.True(sorter.WaitForExit(10000));
+        }
+    }
+
+    [Fact]
+    public void everyLineRecordIsTaken()
+    {
+        string[] tokens = "Line,0,0,1,0,Line,1,0,1,1,Line,1,1,0,1,Line,0,1,0,0".Split(',');
+        string[] chained = (string[])Helpers.call(Helpers.sorter, "sortLines", (object)tokens);
+        Assert.Equal("Polyline,0,0,1,0,1,0,1,1,1,1,0,1,0,1,0,0", string.Join(",", chained));
+    }
+
+    [Fact]
+    public void repeatedPointsGoAsWholePoints()
+    {
+        string[] simplified = (string[])Helpers.call(Helpers.sorter, "simplifyPolylines", (object)"Polyline,0,0,10,0,10,0,10,10".Split(','));
+        Assert.Equal("Polyline,0,0,10,0,10,10", string.Join(",", simplified));
+    }
+
+    [Fact]
+    public void aSingleLineIsKept()
+    {
+        string[] simplified = (string[])Helpers.call(Helpers.sorter, "simplifyPolylines", (object)"Polyline,3,3,4,4".Split(','));
+        Assert.Equal("Polyline,3,3,4,4", string.Join(",", simplified));
+    }
+
+    [Fact]
+    public void readsTheWholeFrameWhateverItsLengthPrefix()
+    {
+        // 32 bytes follow BinaryWriter's prefix, so the prefix byte reads as a space.
+        Assert.Equal("24 Polyline,0,0,10,0,20,0,", sort("Line,10,0,20,0,Line,0,0,10,0,"));
+        // No line at all: the polylines alone, joined where one starts at the other's end.
+        Assert.Equal("26 Polyline,5,5,6,6,7,5,8,8,", sort("Polyline,5,5,6,6,7,5,Polyline,7,5,8,8,"));
+    }
+}
