@@ -114,11 +114,12 @@ namespace simpleViewer
         /// </summary>
         public void openFile(string path)
         {
-            // dllProxy splits a request at spaces and drops one whose path holds a space without a
-            // reply, so such a path would be waited on forever.
-            if (path.Contains(" "))
+            // dllProxy splits a request at spaces and the path from the rectangle at its first
+            // comma, and drops a path it then cannot find without a reply, so such a path would be
+            // waited on forever.
+            if (path.IndexOfAny(new[] { ' ', ',' }) >= 0)
             {
-                MessageBox.Show("The path must not hold a space: " + path, "Open");
+                MessageBox.Show("The path must not hold a space or a comma: " + path, "Open");
                 return;
             }
             fileName = path;
