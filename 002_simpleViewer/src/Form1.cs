@@ -220,12 +220,12 @@ namespace simpleViewer
         }
 
         /// <summary>
-        /// Lays the overlay with the current picture over the panel, to drag on with the tool.
+        /// Lays the overlay over the panel, to drag on with the tool; drawing() keeps the current
+        /// picture in it.
         /// </summary>
         private void setTool(dragRectangle.ButtonPressed tool)
         {
             overlay.setCursor(tool);
-            overlay.setPictureBoxImage((Bitmap)draw.returnPictureBox().Image);
             overlay.Show();
             overlay.BringToFront();
         }
