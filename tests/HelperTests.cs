@@ -15,13 +15,13 @@ public class DllProxyTests
             Process proxy = Helpers.start("dllProxy.exe", "dxfreader.dll");
 
             Assert.Equal(" datacreated", Helpers.request(pipe, "filepath " + path + ",0,0,800,600"));
-            // Extents 0..55 fitted into 800x600: scale 600 / 55, the lowest and leftmost point at
-            // the rectangle's left and top.
+            // Extents 0..55 fitted into 800x600: scale 599 / 55, the leftmost point on column 0
+            // and the lowest on row 599 of Draw's flipped rows.
             string records = "Line,0,0,10,0,Line,10,10,10,0,Line,20,20,30,30,Circle,50,50,5,Arc,0,90,2.5,40,10,Bezier,0,40,5,45,10,35,15,40,";
-            Assert.Equal("15 10.90909091,0,0 " + records.Length + " " + records, new MMF().readMMFString());
+            Assert.Equal("15 10.89090909,0,1 " + records.Length + " " + records, new MMF().readMMFString());
 
             Assert.Equal(" datacreated", Helpers.request(pipe, "paneldimensions 0,0,400,300"));
-            Assert.Equal("15 5.454545455,0,0", new MMF().readMMFString());
+            Assert.Equal("15 5.436363636,0,1", new MMF().readMMFString());
 
             Assert.Equal(" quitting", Helpers.request(pipe, "quit"));
             Assert.True(proxy.WaitForExit(10000));

@@ -40,10 +40,10 @@ public class ViewerTests
             Draw draw = Helpers.get<Draw>(form, "draw");
             form.openFile(Helpers.sampleDxf());
 
-            // The fit for the panel (extents 0..55), then the sorter's chain and lone line, the
+            // The fit for the panel (extents 0..55), its last row and column inside it, then the sorter's chain and lone line, the
             // circle, the arc (angles turned for the screen: start 360, sweep -90) and the curve.
             Panel panel = form.returnPanel();
-            Assert.Equal(Math.Min(panel.Width, panel.Height) / 55.0, draw.getDictionary()[0][0], 4);
+            Assert.Equal((Math.Min(panel.Width, panel.Height) - 1) / 55.0, draw.getDictionary()[0][0], 4);
             Assert.Equal("0,0,0,10,0 0,10,0,10,10 0,20,20,30,30 1,0,40,5,45,10,35,15,40 2,40,10,360,-90,2.5 3,50,50,5", records(draw));
 
             // Black strokes on a picture that is transparent elsewhere, over the white panel.
@@ -51,6 +51,8 @@ public class ViewerTests
             int strokes = Helpers.darkPixels(picture, new Rectangle(0, 0, picture.Width, picture.Height));
             Assert.InRange(strokes, 100, picture.Width * picture.Height / 20);
             Assert.Equal(0, picture.GetPixel(picture.Width / 2, picture.Height / 2).A);
+            // The line along y = 0, 10 units long, on the panel's last row.
+            Assert.InRange(Helpers.darkPixels(picture, new Rectangle(0, panel.Height - 1, panel.Width, 1)), 100, 120);
 
             // A second file replaces the first, its line through the next sorter.
             form.openFile(Helpers.dxf("second.dxf", Helpers.line(0, 0, 5, 5)));
@@ -128,10 +130,10 @@ public class ViewerTests
             {
                 Form3.useMargins = false;
             }
-            double scale = Math.Min((panel.Width - 40) / 50.0, (panel.Height - 40) / 25.0);
+            double scale = Math.Min((panel.Width - 41) / 50.0, (panel.Height - 41) / 25.0);
             Assert.Equal(scale, draw.getScale(), 4);
             Assert.Equal(20 - 10 * scale, draw.getDeltaX(), 3);
-            Assert.Equal(20 - 20 * scale, draw.getDeltaY(), 3);
+            Assert.Equal(21 - 20 * scale, draw.getDeltaY(), 3);
         });
     }
 

@@ -163,16 +163,17 @@ int getNextEntity(void)
     return 1;
 }
 
-/* "scale,deltaX,deltaY" that fits the last file's extents into the rectangle, its lowest point
- * top above the bottom and its leftmost point at left (Draw: x * scale + deltaX,
- * height - y * scale - deltaY). */
+/* "scale,deltaX,deltaY" that fits the last file's extents into the rectangle's pixels: the
+ * leftmost point on column left, the rightmost at most on right - 1, and, in Draw's flipped rows
+ * (height - y * scale - deltaY, height being top + bottom), the lowest point on row bottom - 1
+ * and the highest at least on row top. */
 const char *returnScaleDelta(double left, double top, double right, double bottom)
 {
-    double scaleX = (right - left) / (maxX - minX);
-    double scaleY = (bottom - top) / (maxY - minY);
+    double scaleX = (right - left - 1) / (maxX - minX);
+    double scaleY = (bottom - top - 1) / (maxY - minY);
     double scale = scaleX < scaleY ? scaleX : scaleY;
     locale_t previous = useCLocale();
-    snprintf(scaleDelta, sizeof scaleDelta, "%.10g,%.10g,%.10g", scale, left - minX * scale, top - minY * scale);
+    snprintf(scaleDelta, sizeof scaleDelta, "%.10g,%.10g,%.10g", scale, left - minX * scale, top + 1 - minY * scale);
     uselocale(previous);
     return scaleDelta;
 }
