@@ -13,6 +13,15 @@ public class OptionsTests
     static string initXml = Path.Combine(Application.StartupPath, "init.xml");
 
     /// <summary>
+    /// The options dialog that the viewer's Options button opens.
+    /// </summary>
+    static Form3 openOptions(Form1 form)
+    {
+        Helpers.click(form, "btnOptions");
+        return Application.OpenForms.OfType<Form3>().Single();
+    }
+
+    /// <summary>
     /// An options dialog over the viewer; init.xml and useMargins are put back as they were.
     /// </summary>
     static void options(Action<Form1, Form3> body)
@@ -20,8 +29,7 @@ public class OptionsTests
         string saved = File.ReadAllText(initXml);
         Helpers.viewer(form =>
         {
-            Form3 dialog = new Form3(form);
-            dialog.Show();
+            Form3 dialog = openOptions(form);
             try
             {
                 body(form, dialog);
@@ -72,6 +80,39 @@ public class OptionsTests
             Assert.NotNull(annotation(form));
             Helpers.get<Button>(dialog, "btnCancelOpt").PerformClick();
             Assert.Null(annotation(form));
+        });
+    }
+
+    [Fact]
+    public void cancelTakesBackTheMarginBoxAndOkKeepsIt()
+    {
+        options((form, dialog) =>
+        {
+            Draw draw = Helpers.get<Draw>(form, "draw");
+            form.openFile(Helpers.sampleDxf());
+            double plain = draw.getScale();
+
+            Helpers.get<CheckBox>(dialog, "chkMargin").Checked = true;
+            Helpers.get<Button>(dialog, "btnCancelOpt").PerformClick();
+            Assert.False(Form3.useMargins);
+            Helpers.click(form, "btnZoomAll");
+            Assert.Equal(plain, draw.getScale());
+
+            dialog = openOptions(form);
+            Helpers.get<CheckBox>(dialog, "chkMargin").Checked = true;
+            Helpers.get<Button>(dialog, "btnOK").PerformClick();
+            Assert.Contains("<margins>1</margins>", File.ReadAllText(initXml));
+            Helpers.click(form, "btnZoomAll");
+            double inset = draw.getScale();
+            Assert.True(inset < plain);
+
+            // Unticked, then cancelled: the saved setting stays on.
+            dialog = openOptions(form);
+            Helpers.get<CheckBox>(dialog, "chkMargin").Checked = false;
+            Helpers.get<Button>(dialog, "btnCancelOpt").PerformClick();
+            Assert.True(Form3.useMargins);
+            Helpers.click(form, "btnZoomAll");
+            Assert.Equal(inset, draw.getScale());
         });
     }
 

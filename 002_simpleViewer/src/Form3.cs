@@ -60,6 +60,7 @@ namespace simpleViewer
                         }
                         else
                         {
+                            initMargins = true;
                             chkMargin.Checked = true;
                         }
                     }
@@ -501,6 +502,8 @@ namespace simpleViewer
 
         private void chkMargin_CheckedChanged(object sender, EventArgs e)
         {
+            // Cancel turns the box back while it differs from what init.xml held.
+            marginsAreDirty = chkMargin.Checked != initMargins;
             if (chkMargin.Checked)
             {
                 // Mirrored into the static property so it can be read without a Form3 instance.
