@@ -32,7 +32,7 @@ namespace simpleViewer
         // and the sorter's polylines.
         string fileName = "";
         string delta = "";
-        string records = "";
+        List<string[]> records = new List<string[]>();
         string sorted = "";
 
         public Form1()
@@ -127,9 +127,8 @@ namespace simpleViewer
             // "<n> <scale,dx,dy> <m> <records>"
             string[] fields = mmf.readMMFString().Split(' ');
             delta = fields[1];
-            records = fields[3];
-            List<string[]> recordList = splitRecords(records.Split(','));
-            string lines = string.Concat(recordList.Where(r => r[0] == "Line").Concat(recordList.Where(r => r[0] == "Polyline")).Select(r => string.Join(",", r) + ","));
+            records = splitRecords(fields[3].Split(','));
+            string lines = string.Concat(records.Where(r => r[0] == "Line").Concat(records.Where(r => r[0] == "Polyline")).Select(r => string.Join(",", r) + ","));
             sorted = "";
             if (lines.Length > 0)
             {
@@ -192,7 +191,7 @@ namespace simpleViewer
                     draw.Polyline(points, false, tokens.Length);
                 }
             }
-            foreach (string[] record in splitRecords(records.Split(',')))
+            foreach (string[] record in records)
             {
                 string[] values = record.Skip(1).ToArray();
                 if (record[0] == "Arc")
