@@ -43,12 +43,13 @@ public class SortTests
     {
         using (NamedPipeServerStream pipe = new NamedPipeServerStream("__vector_sort_pipe"))
         {
-            string records = "Line,0,0,10,0,Line,20,0,10,0,Polyline,5,5,6,6,7,5,";
+            string records = "Line,0,0,10.5,0,Line,20,0,10.5,0,Polyline,5,5,6,6,7,5,";
             new MMF().writeMMF(new StringBuilder(records.Length + " " + records));
-            Process sorter = Helpers.start("sortvectorentities.exe", "");
+            // Under a culture that writes 10,5: the numbers still come and go with a point.
+            Process sorter = Helpers.start("sortvectorentities.exe", "", "de_DE.UTF-8");
             Assert.Equal(" datacreated", Helpers.request(pipe, "sort " + records.Length));
             Assert.True(sorter.WaitForExit(10000));
-            Assert.Equal("45 Polyline,0,0,10,0,20,0,Polyline,5,5,6,6,7,5,", new MMF().readMMFString());
+            Assert.Equal("47 Polyline,0,0,10.5,0,20,0,Polyline,5,5,6,6,7,5,", new MMF().readMMFString());
 
             sorter = Helpers.start("sortvectorentities.exe", "");
             Assert.Equal(" quitting", Helpers.request(pipe, "quit"));
@@ -85,5 +86,13 @@ public class SortTests
         Assert.Equal("24 Polyline,0,0,10,0,20,0,", sort("Line,10,0,20,0,Line,0,0,10,0,"));
         // No line at all: the polylines alone, joined where one starts at the other's end.
         Assert.Equal("26 Polyline,5,5,6,6,7,5,8,8,", sort("Polyline,5,5,6,6,7,5,Polyline,7,5,8,8,"));
+    }
+
+    [Fact]
+    public void aPolylineOfOnePointAtTheEndGoes()
+    {
+        Assert.Equal("18 Polyline,0,0,1,1,", sort("Polyline,0,0,1,1,Polyline,5,5,"));
+        // A line of no length is one point once its repeat goes.
+        Assert.Equal("18 Polyline,0,0,1,1,", sort("Line,0,0,1,1,Line,5,5,5,5,"));
     }
 }

@@ -70,9 +70,15 @@ static class Helpers
             0, "SPLINE", 71, 3, 73, 4, 40, 0, 40, 1, 10, 0, 20, 40, 10, 5, 20, 45, 10, 10, 20, 35, 10, 15, 20, 40 }).ToArray());
     }
 
-    public static Process start(string exe, string arguments)
+    /// <summary>
+    /// A helper exe started in bin/, under the given locale when there is one.
+    /// </summary>
+    public static Process start(string exe, string arguments, string locale = null)
     {
-        return Process.Start(new ProcessStartInfo(Path.Combine(bin, exe), arguments) { WorkingDirectory = bin, UseShellExecute = false });
+        ProcessStartInfo info = new ProcessStartInfo(Path.Combine(bin, exe), arguments) { WorkingDirectory = bin, UseShellExecute = false };
+        if (locale != null)
+            info.EnvironmentVariables["LC_ALL"] = locale;
+        return Process.Start(info);
     }
 
     /// <summary>
@@ -115,13 +121,15 @@ static class Helpers
     }
 
     /// <summary>
-    /// A left-button drag on the overlay as a user makes it: press, move, release.
+    /// A left-button drag on the overlay as a user makes it: press, move, release; a click where
+    /// both points are one.
     /// </summary>
     public static void drag(dragRectangle overlay, int x1, int y1, int x2, int y2)
     {
         PictureBox pb = get<PictureBox>(overlay, "pb");
         call(overlay, "vvMouseDown", pb, new MouseEventArgs(MouseButtons.Left, 1, x1, y1, 0));
-        call(overlay, "vvMouseMove", pb, new MouseEventArgs(MouseButtons.Left, 0, x2, y2, 0));
+        if (x1 != x2 || y1 != y2)
+            call(overlay, "vvMouseMove", pb, new MouseEventArgs(MouseButtons.Left, 0, x2, y2, 0));
         call(overlay, "vvMouseUp", pb, new MouseEventArgs(MouseButtons.Left, 1, x2, y2, 0));
     }
 

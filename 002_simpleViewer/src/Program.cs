@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace simpleViewer
@@ -11,6 +13,8 @@ namespace simpleViewer
         [STAThread]
         static void Main()
         {
+            // The helpers' numbers in mmap.dat come with a point whatever the user's culture.
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             Application.Run(new Form1());
         }
     }

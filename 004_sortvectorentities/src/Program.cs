@@ -5,6 +5,8 @@ using System.Linq;
 using System.Text;
 using System.IO;
 using System.IO.Pipes;
+using System.Globalization;
+using System.Threading;
 
 namespace sortvectorentities
 {
@@ -17,6 +19,8 @@ namespace sortvectorentities
         {
 
             string pipeName = "__vector_sort_pipe";
+            // The numbers in mmap.dat are written with a point whatever the user's culture.
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             // The pipe name is written to a file in the working directory so that the other
             // process can find it.
             File.WriteAllText("namedpipe.dat", pipeName);
@@ -86,6 +90,7 @@ namespace sortvectorentities
                     // sort has been handled.
                     break;
                 }
+                pipeClient.Close();
             }
         }
 
@@ -107,7 +112,7 @@ namespace sortvectorentities
             public static bool operator !=(line lhs, line rhs)
             {
 
-                return true;
+                return !(lhs == rhs);
             }
             /// <summary>
             /// True when lhs starts where rhs ends, so the test is not symmetric.
@@ -140,8 +145,9 @@ namespace sortvectorentities
             string[] t = nod;
             for (int z = 0; z < t.Length - 2; z++)
             {
+                // A marker with a single point before the next marker or the end goes with it.
                 if (t[z] == "Polyline")
-                    if (t[z + 3] == "Polyline")
+                    if (z + 3 == t.Length || t[z + 3] == "Polyline")
                     {
                         t[z] = "";
                         t[z + 1] = "";
@@ -413,10 +419,11 @@ namespace sortvectorentities
             {
                 // Second pass: equal consecutive points are removed, stepping a point (two tokens)
                 // at a time and one token over a marker. If the pair sits between two markers, the
-                // zero-length polyline is dropped together with its following marker.
+                // zero-length polyline is dropped together with its following marker; at the end
+                // one point goes, and sortEntities drops the single point with its marker.
                 if(ares[z2] == ares[z2+2] && ares[z2+1] == ares[z2+3])
                 {
-                    if (z2 > 0 && ares[z2 - 1] == ares[z2 + 4] && ares[z2-1] == "Polyline")
+                    if (z2 > 0 && z2 + 4 < ares.Count && ares[z2 - 1] == ares[z2 + 4] && ares[z2-1] == "Polyline")
                     {
                         deleteList.Add(z2);
                         deleteList.Add(z2 + 1);
