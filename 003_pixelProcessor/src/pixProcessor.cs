@@ -52,8 +52,11 @@ namespace pixelProcessor {
             this.unlockBitmap();
         }
 
+        // Unlocks once; a Dispose after unlockBitmap finds nothing left to unlock.
         public void unlockBitmap() {
+            if (this.bmpData == null) return;
             this.bmp.UnlockBits(this.bmpData);
+            this.bmpData = null;
         }
     }
 }
