@@ -147,6 +147,12 @@ public class OptionsTests
             Assert.True(Helpers.get<CheckBox>(next, "chkMargin").Checked);
             Assert.True(Form3.useMargins);
             next.Dispose();
+
+            // A style word in lower case is read as well.
+            File.WriteAllText(initXml, File.ReadAllText(initXml).Replace("<fontstyle>Bold</fontstyle>", "<fontstyle>italic</fontstyle>"));
+            next = new Form3(form);
+            Assert.True(Helpers.get<TextBox>(next, "txtAnnotate").Font.Italic);
+            next.Dispose();
         });
     }
 }

@@ -57,6 +57,13 @@ public class ViewerTests
             // A second file replaces the first, its line through the next sorter.
             form.openFile(Helpers.dxf("second.dxf", Helpers.line(0, 0, 5, 5)));
             Assert.Equal("0,0,0,5,5", records(draw));
+
+            // A polyline longer than fileSplitter's chunk of 40,000 lines, drawn whole: 20,000
+            // segments along y = 0.
+            form.openFile(Helpers.dxf("long.dxf", new object[] { 0, "LWPOLYLINE", 70, 0 }.Concat(Enumerable.Range(0, 20001).SelectMany(x => new object[] { 10, x, 20, 0 })).ToArray()));
+            List<List<float>> segments = draw.getDictionary().Where(kv => kv.Key != 0).Select(kv => kv.Value).ToList();
+            Assert.Equal(20000, segments.Count);
+            Assert.All(segments, r => Assert.Equal(new float[] { 0, r[1], 0, r[1] + 1, 0 }, r));
         });
     }
 
@@ -104,6 +111,9 @@ public class ViewerTests
             Helpers.drag(overlay, 105, 105, 105 + panel.Width / 2, 105 + panel.Height / 2);
             Assert.Equal(2, draw.getZoomScale(), 2);
             Assert.Equal(Tuple.Create(-200.0, -200.0), draw.getShift());
+            // A click after it is no box: the zoom stays.
+            Helpers.drag(overlay, 300, 300, 300, 300);
+            Assert.Equal(2, draw.getZoomScale(), 2);
 
             Helpers.click(form, "btnPan");
             Helpers.drag(overlay, 50, 60, 80, 40);
@@ -145,32 +155,94 @@ public class ViewerTests
             form.openFile(Helpers.sampleDxf());
             Draw draw = Helpers.get<Draw>(form, "draw");
             Panel panel = form.returnPanel();
-            Bitmap page = new Bitmap(panel.Width, panel.Height);
-            using (Graphics g = Graphics.FromImage(page))
-            {
-                g.Clear(Color.White);
-                Helpers.call(form, "printPage", null, new PrintPageEventArgs(g, Rectangle.Empty, Rectangle.Empty, null));
-            }
-
             double scale = draw.getScale();
             int height = panel.Height;
-            Func<double, double, Rectangle> near = (x, y) => new Rectangle((int)(x * scale) - 2, (int)(height - y * scale) - 2, 5, 5);
-            Assert.NotEqual(0, Helpers.darkPixels(page, near(25, 25)));     // the lone line
-            Assert.NotEqual(0, Helpers.darkPixels(page, near(50, 45)));     // the circle's bottom
-            Assert.NotEqual(0, Helpers.darkPixels(page, near(42.5, 10)));   // the arc's start
-            Assert.Equal(0, Helpers.darkPixels(page, near(40, 25)));
-            Assert.NotEqual(0, Helpers.darkPixels(page, new Rectangle(10, 10, 100, 20)));  // "sample.dxf"
+            // Every shape follows the print scale, the lines' as much as the curves'.
+            foreach (float printScale in new[] { 1f, 0.5f })
+            {
+                Bitmap page = new Bitmap(panel.Width, panel.Height);
+                draw.setPrintScale(printScale);
+                try
+                {
+                    using (Graphics g = Graphics.FromImage(page))
+                    {
+                        g.Clear(Color.White);
+                        Helpers.call(form, "printPage", null, new PrintPageEventArgs(g, Rectangle.Empty, Rectangle.Empty, null));
+                    }
+                }
+                finally
+                {
+                    draw.setPrintScale(1);
+                }
+
+                Func<double, double, Rectangle> near = (x, y) => new Rectangle((int)(x * scale * printScale) - 2, (int)((height - y * scale) * printScale) - 2, 5, 5);
+                Assert.NotEqual(0, Helpers.darkPixels(page, near(25, 25)));     // the lone line
+                Assert.NotEqual(0, Helpers.darkPixels(page, near(50, 45)));     // the circle's bottom
+                Assert.NotEqual(0, Helpers.darkPixels(page, near(42.5, 10)));   // the arc's start
+                Assert.NotEqual(0, Helpers.darkPixels(page, near(7.5, 40)));    // the curve's middle
+                Assert.Equal(0, Helpers.darkPixels(page, near(40, 25)));
+                Assert.NotEqual(0, Helpers.darkPixels(page, new Rectangle(10, 10, 100, 20)));  // "sample.dxf"
+            }
         });
+    }
+
+    [Fact]
+    public void drawKeepsEveryShapeItIsGiven()
+    {
+        Helpers.viewer(form =>
+        {
+            Draw draw = Helpers.get<Draw>(form, "draw");
+            Panel panel = form.returnPanel();
+            draw.setScaleDelta(1, 0, 0);
+            // Before any clearScreen, the layer round a circle stays transparent.
+            draw.Circle(new[] { "50", "50", "5" });
+            Assert.Equal(0, Helpers.get<Bitmap>(draw, "circlePartialImage").GetPixel(0, 0).A);
+
+            draw.drawingOff();
+            draw.Arc(new[] { "0", "90", "2.5", "40", "10" });
+            draw.Bezier(new[] { "0", "40", "5", "45", "10", "35", "15", "40" });
+            draw.drawingOn();
+
+            // A polyline as text with an even count of fields, then one more shape: its segments
+            // and the closing one are kept, and no stroke runs to the panel's corner.
+            Application.DoEvents();
+            draw.Polyline("100,100,200,100,200,200,300,200");
+            draw.Circle(new[] { "60", "60", "5" });
+            Assert.Equal("0,100,100,200,100 0,200,100,200,200 0,200,200,100,100 1,0,40,5,45,10,35,15,40 2,40,10,360,-90,2.5 3,50,50,5 3,60,60,5", records(draw));
+            Bitmap screen = draw.getBitmapImage(panel);
+            Assert.NotEqual(0, Helpers.darkPixels(screen, new Rectangle(140, panel.Height - 103, 20, 6)));
+            Assert.Equal(0, Helpers.darkPixels(screen, new Rectangle(0, 0, 30, 30)));
+        });
+    }
+
+    [Fact]
+    public void onlyPanZoomAndZoomOutFollowADrag()
+    {
+        dragRectangle overlay = new dragRectangle(100, 100, null, null);
+        int released = 0;
+        overlay.mouseButtonReleased += (s, e) => released++;
+        foreach (dragRectangle.ButtonPressed tool in new[] { dragRectangle.ButtonPressed.zoomAllButton, dragRectangle.ButtonPressed.selectButton, dragRectangle.ButtonPressed.normal })
+        {
+            overlay.setCursor(dragRectangle.ButtonPressed.panButton);
+            overlay.setCursor(tool);
+            Helpers.drag(overlay, 10, 10, 50, 50);
+        }
+        Assert.Equal(0, released);
     }
 
     [Fact]
     public void fileSplitterChunksFollowEachOther()
     {
-        string[] tokens = Enumerable.Repeat("Polyline,1,2,3,4", 20000).SelectMany(r => r.Split(',')).ToArray();
-        object splitter = Activator.CreateInstance(typeof(Draw).Assembly.GetType("simpleViewer.fileSplitter"), new object[] { tokens });
-        List<string>[] chunks = (List<string>[])Helpers.call(splitter, "returnList");
-        Assert.True(chunks.Count(c => c != null) > 1);
-        Assert.Equal(tokens, chunks.Where(c => c != null).SelectMany(c => c));
+        // Many short polylines, then one of 25,000 points with no shape name where a cut may go.
+        foreach (string[] tokens in new[] {
+            Enumerable.Repeat("Polyline,1,2,3,4", 20000).SelectMany(r => r.Split(',')).ToArray(),
+            new[] { "Polyline" }.Concat(Enumerable.Repeat("1", 50000)).ToArray() })
+        {
+            object splitter = Activator.CreateInstance(typeof(Draw).Assembly.GetType("simpleViewer.fileSplitter"), new object[] { tokens });
+            List<string>[] chunks = (List<string>[])Helpers.call(splitter, "returnList");
+            Assert.True(chunks.Count(c => c != null) > 1);
+            Assert.Equal(tokens, chunks.Where(c => c != null).SelectMany(c => c));
+        }
     }
 
     [Fact]

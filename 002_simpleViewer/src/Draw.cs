@@ -352,7 +352,6 @@ namespace simpleViewer
         /// <summary>
         /// The capture starts at the panel's top-left on screen and is one pixel larger than the
         /// panel each way, so it takes in one extra row and column past its right and bottom edges.
-        /// The Graphics object is not disposed.
         /// </summary>
         public Bitmap getBitmapImage(Panel panel)
         {
@@ -361,6 +360,7 @@ namespace simpleViewer
             Bitmap bmp = new Bitmap(bounds.Width, bounds.Height, PixelFormat.Format32bppArgb);
             Graphics g = Graphics.FromImage(bmp);
             g.CopyFromScreen(panelLocation.X, panelLocation.Y, 0, 0, bmp.Size, CopyPixelOperation.SourceCopy);
+            g.Dispose();
             return bmp;
         }
 
@@ -520,12 +520,11 @@ namespace simpleViewer
                 }
                 else
                 {
-                    // Every printed X is offset by 2 units and printScale is not applied here, so
-                    // printed curves do not follow the same mapping as printed lines.
-                    printPgEvent.Graphics.DrawBezier(printerPen, (float)(x1 * (float)scale + (float)deltaX) * (float)zoomScale + (float)shiftX+2, (float)((viewerHeight - (float)y1 * scale - deltaY) * zoomScale + shiftY),
-                               (float)(x2 * scale + deltaX) * (float)zoomScale + (float)shiftX+2, (float)((viewerHeight - y2 * scale - deltaY) * zoomScale + shiftY),
-                               (float)(x3 * scale + deltaX) * (float)zoomScale + (float)shiftX+2, (float)((viewerHeight - y3 * scale - deltaY) * zoomScale + shiftY),
-                               (float)(x4 * scale + deltaX) * (float)zoomScale + (float)shiftX+2, (float)((viewerHeight - y4 * scale - deltaY) * zoomScale + shiftY));
+                    // Scaled by printScale, as the printed lines are.
+                    printPgEvent.Graphics.DrawBezier(printerPen, ((float)(x1 * (float)scale + (float)deltaX) * (float)zoomScale + (float)shiftX) * printScale, (float)((viewerHeight - (float)y1 * scale - deltaY) * zoomScale + shiftY) * printScale,
+                               ((float)(x2 * scale + deltaX) * (float)zoomScale + (float)shiftX) * printScale, (float)((viewerHeight - y2 * scale - deltaY) * zoomScale + shiftY) * printScale,
+                               ((float)(x3 * scale + deltaX) * (float)zoomScale + (float)shiftX) * printScale, (float)((viewerHeight - y3 * scale - deltaY) * zoomScale + shiftY) * printScale,
+                               ((float)(x4 * scale + deltaX) * (float)zoomScale + (float)shiftX) * printScale, (float)((viewerHeight - y4 * scale - deltaY) * zoomScale + shiftY) * printScale);
                 }
             }
             catch
@@ -554,9 +553,9 @@ namespace simpleViewer
                 }
                 else
                 {
-                    // Unlike Line, the printed arc is not multiplied by printScale.
-                    printPgEvent.Graphics.DrawArc(printerPen, (float)((scale * (centerX - radius) + deltaX) * zoomScale + shiftX), (float)((viewerHeight - scale * (centerY + radius) - deltaY) * zoomScale + shiftY),
-                                 (float)(2 * radius * scale * zoomScale), (float)(2 * radius * scale * zoomScale), startAngle, sweepAngle);
+                    // Like Line, the printed arc is multiplied by printScale.
+                    printPgEvent.Graphics.DrawArc(printerPen, (float)((scale * (centerX - radius) + deltaX) * zoomScale + shiftX) * printScale, (float)((viewerHeight - scale * (centerY + radius) - deltaY) * zoomScale + shiftY) * printScale,
+                                 (float)(2 * radius * scale * zoomScale) * printScale, (float)(2 * radius * scale * zoomScale) * printScale, startAngle, sweepAngle);
                 }
             }
             catch
@@ -582,8 +581,8 @@ namespace simpleViewer
                 }
                 else
                 {
-                    printPgEvent.Graphics.DrawArc(printerPen, (float)((scale * (centerX - radius) + deltaX) * zoomScale + shiftX), (float)((viewerHeight - scale * (centerY + radius) - deltaY) * zoomScale + shiftY),
-                    (float)(2 * radius * scale * zoomScale), (float)(2 * radius * scale * zoomScale), 0, 360);
+                    printPgEvent.Graphics.DrawArc(printerPen, (float)((scale * (centerX - radius) + deltaX) * zoomScale + shiftX) * printScale, (float)((viewerHeight - scale * (centerY + radius) - deltaY) * zoomScale + shiftY) * printScale,
+                    (float)(2 * radius * scale * zoomScale) * printScale, (float)(2 * radius * scale * zoomScale) * printScale, 0, 360);
                  }
 
             }
@@ -641,7 +640,7 @@ namespace simpleViewer
 
         /// <summary>
         /// This needs at least 8 numeric strings in the order x1,y1 … x4,y4. The curve goes onto
-        /// the bezier layer, and it is recorded only while drawing is on.
+        /// the bezier layer while drawing is on, and it is recorded either way.
         /// </summary>
         public void Bezier(string [] entity)
         { 
@@ -671,6 +670,7 @@ namespace simpleViewer
                                 (float)(x4 * scale + deltaX) * (float)zoomScale + (float)shiftX, (float)((viewerHeight - y4 * scale - deltaY) * zoomScale + shiftY));
                     }
                 }
+            }
          
                 bezier = new List<float>();
                 // A leading 1 is the BEZIER value of geomType.
@@ -686,7 +686,6 @@ namespace simpleViewer
                 count++;
                 primitiveGeometry.Add(entityCount, bezier);
                 entityCount++;
-                    }
                 }
 
          /// <summary>
@@ -741,7 +740,7 @@ namespace simpleViewer
           
         /// <summary>
         /// The entity fields are startAngle, endAngle, radius, centerX, centerY. The arc is
-        /// recorded only while drawing is on.
+        /// recorded even when drawing is off.
         /// </summary>
         public void Arc(string[] entity)
         {
@@ -768,6 +767,7 @@ namespace simpleViewer
                         arcPartialImage = setBackgroundBmpToXparent(arcPartialImage);
                     }
                 }
+            }
 
                arc = new List<float>();
                 arc.Add((float)geomType.ARC);
@@ -778,11 +778,10 @@ namespace simpleViewer
                 arc.Add(radius);
                 primitiveGeometry.Add(entityCount, arc);
                 entityCount++;
-            }
         }
 
         /// <summary>
-        /// The fields are centerX, centerY, radius. Unlike Arc, the circle is recorded even when
+        /// The fields are centerX, centerY, radius. Like Arc, the circle is recorded even when
         /// drawing is off.
         /// </summary>
         public void Circle(string [] comp)
@@ -1112,8 +1111,8 @@ namespace simpleViewer
         }
         /// <summary>
         /// The input is comma-separated X,Y pairs followed by trailing fields. The loop stops 4
-        /// values before the end, so the last pair is not drawn as a segment. It is recorded as the
-        /// closing segment from the last end point back to the first point.
+        /// values before the end, and the last end point is recorded as the closing segment back
+        /// to the first point.
         /// </summary>
         public void Polyline(string entity)
         {
@@ -1121,10 +1120,9 @@ namespace simpleViewer
 
             double x1t=0, y1t=0, x2t=0, y2t=0;
             double x1 , y1 , x2, y2;
-            long points = domain.Length -3;
-            // The array is sized to domain.Length - 3, but it is indexed by i and i + 1 with i
-            // stepping by 2. Only even indexes and their successors are filled, and the gaps stay
-            // at (0,0), so DrawLines also draws through the origin.
+            // Indexed by i and i + 1 with i stepping by 2, so the array holds an even count: the
+            // slots that the loop fills, and no (0,0) left for DrawLines to draw through.
+            long points = (domain.Length - 3) / 2 * 2;
             System.Drawing.Point[] p = new System.Drawing.Point[points];
             for (long i = 0; i < domain.Length - 4; i += 2)
             {
@@ -1161,15 +1159,14 @@ namespace simpleViewer
 
             }
 
-            // The counter is advanced before the closing record is added. The key used for it is
-            // therefore one higher than the next key, and the closing list has no geomType prefix.
-            entityCount++;
             line = new List<float>();
+            line.Add((float)geomType.LINE);
             line.Add((float)x2t);
             line.Add((float)y2t);
             line.Add((float)x1t);
             line.Add((float)y1t);
             primitiveGeometry.Add(entityCount, line);
+            entityCount++;
 
             if (drawingIsOn)
             {

@@ -167,8 +167,8 @@ namespace simpleViewer
         }
 
         /// <summary>
-        /// Draws the kept drawing with Draw's current transform: the sorter's polylines chunk by
-        /// chunk, then the reader's arcs, circles and Bezier curves.
+        /// Draws the kept drawing with Draw's current transform: the sorter's polylines in
+        /// fileSplitter's chunks, then the reader's arcs, circles and Bezier curves.
         /// </summary>
         private void drawing()
         {
@@ -179,17 +179,15 @@ namespace simpleViewer
             List<string>[] chunks = new fileSplitter(tokens).returnList();
             // Below one chunk every slot is null, and the string is drawn whole.
             IEnumerable<List<string>> parts = chunks.Any(c => c != null) ? chunks.Where(c => c != null) : new[] { tokens.ToList() };
-            foreach (List<string> part in parts)
+            // A record that a chunk's last line cuts runs on into the next chunk.
+            foreach (string[] record in splitRecords(parts.SelectMany(part => part)))
             {
-                foreach (string[] record in splitRecords(part))
-                {
-                    List<string> values = record.Skip(1).ToList();
-                    draw.setExtents(draw.getExtents(values));
-                    List<PointF> points = new List<PointF>();
-                    for (int i = 0; i + 1 < values.Count; i += 2)
-                        points.Add(new PointF((float)Convert.ToDouble(values[i]), (float)Convert.ToDouble(values[i + 1])));
-                    draw.Polyline(points, false, tokens.Length);
-                }
+                List<string> values = record.Skip(1).ToList();
+                draw.setExtents(draw.getExtents(values));
+                List<PointF> points = new List<PointF>();
+                for (int i = 0; i + 1 < values.Count; i += 2)
+                    points.Add(new PointF((float)Convert.ToDouble(values[i]), (float)Convert.ToDouble(values[i + 1])));
+                draw.Polyline(points, false, tokens.Length);
             }
             foreach (string[] record in records)
             {

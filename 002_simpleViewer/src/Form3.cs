@@ -136,19 +136,20 @@ namespace simpleViewer
                     {
                         if (nodeInnerText.ToString().Length > 0)
                         {
-                            // The words buttonOK writes (Font.Style.ToString()); the size stays as read.
-                            string fStyle = nodeInnerText.ToString();
-                            if (fStyle == "Regular")
+                            // Compared in lower case, so the words buttonOK writes
+                            // (Font.Style.ToString()) match too; the size stays as read.
+                            string fStyle = nodeInnerText.ToString().ToLowerInvariant();
+                            if (fStyle == "regular")
                             {
                                 Font fnt = new Font(txtAnnotate.Font.FontFamily, txtAnnotate.Font.Size, FontStyle.Regular);
                                 txtAnnotate.Font = fnt;
                             }
-                            if (fStyle == "Italic")
+                            if (fStyle == "italic")
                             {
                                 Font fnt = new Font(txtAnnotate.Font.FontFamily, txtAnnotate.Font.Size, FontStyle.Italic);
                                 txtAnnotate.Font = fnt;
                             }
-                            if (fStyle == "Bold")
+                            if (fStyle == "bold")
                             {
                                 Font fnt = new Font(txtAnnotate.Font.FontFamily, txtAnnotate.Font.Size, FontStyle.Bold);
                                 txtAnnotate.Font = fnt;

@@ -104,6 +104,8 @@ namespace simpleViewer
             // throws OverflowException instead of wrapping.
             boundingRect.X = checked(e.X - 5);
             boundingRect.Y = checked(e.Y - 5);
+            // A click without a move reports no size, not the last drag's.
+            boundingRect.Size = Size.Empty;
             pb.Invalidate();
         }
         public void setPictureBoxDim(Panel pnl)
@@ -141,16 +143,16 @@ namespace simpleViewer
                 case ButtonPressed.zoomAllButton:
 
                     zoomAllButtonPressed = true;
-                    zoomOutButtonPressed = zoomButtonPressed = zoomOutButtonPressed = false;
+                    zoomOutButtonPressed = zoomButtonPressed = panButtonPressed = false;
                     this.bp = ButtonPressed.zoomAllButton;
                     this.Cursor = System.Windows.Forms.Cursors.Default;
                     break;
                 case ButtonPressed.selectButton:
                     this.Cursor = new Cursor("resources/pick7.cur");
-                    zoomAllButtonPressed = zoomOutButtonPressed = zoomButtonPressed = zoomOutButtonPressed = false;
+                    zoomAllButtonPressed = zoomOutButtonPressed = zoomButtonPressed = panButtonPressed = false;
                     break;
                 case ButtonPressed.normal:
-                    zoomAllButtonPressed = zoomOutButtonPressed = zoomButtonPressed = zoomOutButtonPressed = false;
+                    zoomAllButtonPressed = zoomOutButtonPressed = zoomButtonPressed = panButtonPressed = false;
                     this.Cursor = System.Windows.Forms.Cursors.Default;
                     this.bp = ButtonPressed.normal;
                     break;

@@ -20,9 +20,9 @@ namespace simpleViewer
         {
             this.reducedFileString = str;
             this.totalLength = str.Length;
-            // Two extra slots leave room for the final partial chunk and for cuts pulled earlier
-            // than the chunk size; e.g. 100,000 lines gives 4 slots.
-            this.chunks = str.Length / this.chunkSize + 2;
+            // A slot for each 95% of a chunk, the shortest a cut leaves, and two extra for the final
+            // partial chunk; e.g. 100,000 lines gives 4 slots.
+            this.chunks = str.Length / (int)(0.95 * this.chunkSize) + 2;
             this.chunkedEnities = new List<string>[this.chunks];
             // Files shorter than one chunk are not split, and every slot in the returned array
             // stays null.
@@ -72,10 +72,11 @@ namespace simpleViewer
                         this.chunkedEnities[j] = this.reducedFileString.Skip(count).Take(this.totalLength - 1).ToList<string>();
                         return;
                     }
-                    // Cuts only after 95% of a chunk, at a line containing a shape name; Contains
-                    // is case-sensitive and also matches text like "Polyline" for "Line".
+                    // Cuts only after 95% of a chunk, at a line containing a shape name, or at the
+                    // chunk's last line when there is none; Contains is case-sensitive and also
+                    // matches text like "Polyline" for "Line".
                     if (i > lowerLimit && ch < this.totalLength && this.entities.Any(this.reducedFileString[ch].Contains)
-                        )
+                        || i == this.chunkSize - 1)
                     {
                         this.chunkedEnities[j] = this.reducedFileString.Skip(count).Take(i).ToList<string>();
                         // Adds the lines not taken, so the next chunk starts at the shape line
