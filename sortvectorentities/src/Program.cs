@@ -36,16 +36,16 @@ namespace sortvectorentities
                 pipeClient.Connect();
 
                 Console.WriteLine("connected");
-                byte[] ba = new byte[1024];
+                byte[] buffer = new byte[1024];
 
                 while (true)
                 {
                     // Read returns 0 once the server closes its end, which ends the command. Each
                     // chunk replaces message, so the command is the text of the last read, at most
                     // 1024 bytes or 512 UTF-16 characters.
-                    int len = pipeClient.Read(ba, 0, ba.Length);
-                    if (len == 0) break;
-                    message = Encoding.Unicode.GetString(ba, 0, len);
+                    int bytesRead = pipeClient.Read(buffer, 0, buffer.Length);
+                    if (bytesRead == 0) break;
+                    message = Encoding.Unicode.GetString(buffer, 0, bytesRead);
                 }
 
                 // Quit is tested before sort, so a message that contains both words is treated as
@@ -64,12 +64,12 @@ namespace sortvectorentities
                 }
                 if(message.Contains("sort"))
                 {
-                    var ma = message.Split(' ');
+                    var fields = message.Split(' ');
                     // The command is expected as "sort N". N is the data length passed to
-                    // sortEntities, and a leading space would shift it out of ma[1].
-                    int OCscale = int.Parse(ma[1]);
+                    // sortEntities, and a leading space would shift it out of fields[1].
+                    int dataSize = int.Parse(fields[1]);
 
-                    sortEntities(OCscale);
+                    sortEntities(dataSize);
                     pipeClient = new NamedPipeClientStream(pipeName);
                     pipeClient.Connect();
 
@@ -125,8 +125,7 @@ namespace sortvectorentities
         }
         private static void sortEntities(int dataSize)
         {
-            int i = 0;
-            MMF mo = new MMF();
+            MMF mmf = new MMF();
             // The text is "<dataSize> <data>" after BinaryWriter's length prefix, a byte for each 7
             // bits of the byte count, which can read as any character, a space too. So the bytes
             // to read come from dataSize, and the data starts after "<dataSize> ", e.g. "4096 ..."
@@ -135,14 +134,13 @@ namespace sortvectorentities
             int sizeLen = msize.Length;
             for (int byteCount = sizeLen + dataSize; byteCount > 0; byteCount >>= 7)
                 sizeLen++;
-            string text = mo.readMMF(dataSize + sizeLen);
+            string text = mmf.readMMF(dataSize + sizeLen);
             StringBuilder sb = new StringBuilder(text.Substring(text.IndexOf(msize) + msize.Length));
             sb = sb.Replace(",,", ",");
-            var td = sb.ToString().Split(',');
+            var tokens = sb.ToString().Split(',');
 
-            var tdr = sortLines(ref td);
-            var nod = simplifyPolylines(tdr);
-            string[] t = nod;
+            var chained = sortLines(ref tokens);
+            string[] t = simplifyPolylines(chained);
             for (int z = 0; z < t.Length - 2; z++)
             {
                 // A marker with a single point before the next marker or the end goes with it.
@@ -156,17 +154,16 @@ namespace sortvectorentities
             }
             // Removes the tokens blanked above and any empty fields left over from splitting.
             t = t.Where(x => !string.IsNullOrWhiteSpace(x)).ToArray();
-            var sb15 = new StringBuilder(t.Length);
-            int l = t.Length;
-            for (int z = 0; z < l; z++)
+            var output = new StringBuilder(t.Length);
+            for (int z = 0; z < t.Length; z++)
             {
-                    sb15.Append(t[z] + ",");
+                    output.Append(t[z] + ",");
             }
-            for (int z = 0; z < sb15.Length; z++)
+            for (int z = 0; z < output.Length; z++)
             {
-                if (char.IsWhiteSpace(sb15[z]))
+                if (char.IsWhiteSpace(output[z]))
                 {
-                    sb15.Remove(z, 1);
+                    output.Remove(z, 1);
                     // Step back so the character shifted into position z is checked as well.
                     z--;
                 }
@@ -174,9 +171,9 @@ namespace sortvectorentities
             // The output is framed as "<length> <data>". The length is taken after the space is
             // inserted, so it counts the space and the data but not its own digits, e.g. "a,b,"
             // becomes "5 a,b,".
-            sb15.Insert(0, " ");
-            sb15.Insert(0, sb15.Length);
-            mo.writeMMF(sb15);
+            output.Insert(0, " ");
+            output.Insert(0, output.Length);
+            mmf.writeMMF(output);
         
 
         }
@@ -211,15 +208,12 @@ namespace sortvectorentities
 
         public static string[] sortLines(ref string[] entities)
          {
-            int count = 0;
-            int loc = 0, j = 0;
+            int loc = 0;
             // Extents are reset before each parse. The inverted starting values let the first
             // endpoint set all four bounds.
             MAXX = float.MinValue; MINX = float.MaxValue; MAXY = float.MinValue; MINY = float.MaxValue;
 
             SortedList<int, line> geom = new SortedList<int, line>();
-            SortedList<int, line> geomBounds = new SortedList<int, line>();
-            SortedDictionary<int, line> geomr = new SortedDictionary<int, line>();
             int entS = entities.Length - 1;
             int g = 0;
             loc = 0;
@@ -251,23 +245,21 @@ namespace sortvectorentities
                 }
                 loc++;
             }
-            loc = 0;
-            entS = geom.Count;
-            var rdt = orderLineSegments(geom);
+            var chains = orderLineSegments(geom);
 
-            var bhg = thisIsaTempFunctionToString(rdt);
+            var chainTokens = linesToTokens(chains);
 
             // Chained line output comes first, then the remaining entities. A trailing lone marker
             // and blanked tokens are dropped.
-            var bob = new string[bhg.Length + entities.Length];
-            bhg.CopyTo(bob, 0);
-            entities.CopyTo(bob, bhg.Length);
-            if(bob[bob.Length-1] == "Polyline")
+            var result = new string[chainTokens.Length + entities.Length];
+            chainTokens.CopyTo(result, 0);
+            entities.CopyTo(result, chainTokens.Length);
+            if(result[result.Length-1] == "Polyline")
             {
-                bob[bob.Length - 1] = string.Empty;
+                result[result.Length - 1] = string.Empty;
             }
-            bob = bob.Where(x => !string.IsNullOrEmpty(x)).ToArray();
-            return bob;
+            result = result.Where(x => !string.IsNullOrEmpty(x)).ToArray();
+            return result;
         }
 
         /// <summary>
@@ -279,15 +271,15 @@ namespace sortvectorentities
         {
             List<int> deleteList = new List<int>();
             int i = 0;
-            var x2 = (float)0;
-            var y2 = (float)0;
-            var xn = (float)0;
-            var yn = (float)0;
+            float x2 = 0;
+            float y2 = 0;
+            float xn = 0;
+            float yn = 0;
 
             var dx = Math.Abs(xn - x2);
             var dy = Math.Abs(yn - y2);
             bool isFirst = true;
-            List<string> ares = null;
+            List<string> kept = null;
 
             int x = entities.Count();
             while (i < x-3)
@@ -406,14 +398,13 @@ namespace sortvectorentities
                     }
                 }
             }
-            ares = entities.ToList();
-            int i1 = deleteList.Count();
-            for (int z = i1 - 1; z >= 0; z--)
+            kept = entities.ToList();
+            for (int z = deleteList.Count() - 1; z >= 0; z--)
             {
-                ares.RemoveAt(deleteList[z]);
+                kept.RemoveAt(deleteList[z]);
             }
             int z2 = 0;
-            x = ares.Count()-3; 
+            x = kept.Count()-3; 
             deleteList.Clear();
             while(z2<x)
             {
@@ -421,9 +412,9 @@ namespace sortvectorentities
                 // at a time and one token over a marker. If the pair sits between two markers, the
                 // zero-length polyline is dropped together with its following marker; at the end
                 // one point goes, and sortEntities drops the single point with its marker.
-                if(ares[z2] == ares[z2+2] && ares[z2+1] == ares[z2+3])
+                if(kept[z2] == kept[z2+2] && kept[z2+1] == kept[z2+3])
                 {
-                    if (z2 > 0 && z2 + 4 < ares.Count && ares[z2 - 1] == ares[z2 + 4] && ares[z2-1] == "Polyline")
+                    if (z2 > 0 && z2 + 4 < kept.Count && kept[z2 - 1] == kept[z2 + 4] && kept[z2-1] == "Polyline")
                     {
                         deleteList.Add(z2);
                         deleteList.Add(z2 + 1);
@@ -437,15 +428,14 @@ namespace sortvectorentities
                         deleteList.Add(z2 + 1);
                     }
                 }
-                z2 += ares[z2] == "Polyline" ? 1 : 2;
+                z2 += kept[z2] == "Polyline" ? 1 : 2;
             }
         
-            z2 = 0;
             for (int z = deleteList.Count() - 1; z >= 0; z--)
             {
-                ares.RemoveAt(deleteList[z]);
+                kept.RemoveAt(deleteList[z]);
             }
-            return ares.ToArray();
+            return kept.ToArray();
          }
         /// <summary>
         /// Chains the segments: each group holds segments that each start where the one before
@@ -494,26 +484,26 @@ namespace sortvectorentities
                 }
                 groups[key] = chain;
             }
-            return thisIsaTempListToDictionary(groups);
+            return flattenGroups(groups);
         }
         /// <summary>
         /// Flattens each group onto consecutive keys. After every group a NaN line is placed as a
         /// break marker.
         /// </summary>
-        public static SortedDictionary<int, line> thisIsaTempListToDictionary(Dictionary<int, List<line>> geometry)
+        public static SortedDictionary<int, line> flattenGroups(Dictionary<int, List<line>> geometry)
         {
             SortedDictionary<int, line> geometry_sorted = new SortedDictionary<int, line>();
             int count = 0;
 
-            line pline = new line(float.NaN, float.NaN, float.NaN, float.NaN);
-            foreach (var t in geometry.Values)
+            line marker = new line(float.NaN, float.NaN, float.NaN, float.NaN);
+            foreach (var group in geometry.Values)
             {
-                foreach (var t2 in t)
+                foreach (var ln in group)
                 {
-                    geometry_sorted[count] = t2;
+                    geometry_sorted[count] = ln;
                     count++;
                 }
-                geometry_sorted[count] = pline;
+                geometry_sorted[count] = marker;
                 count++;
             }
             return geometry_sorted;
@@ -523,37 +513,36 @@ namespace sortvectorentities
         /// marker, while a real line leaves its tag slot null. Nulls and empties are then filtered
         /// out.
         /// </summary>
-        public static string[] thisIsaTempFunctionToString(SortedDictionary<int, line> geometry)
+        public static string[] linesToTokens(SortedDictionary<int, line> geometry)
         {
-            string[] iAmTheNeedle = new string[geometry.Count * 10 + 1];
+            string[] tokens = new string[geometry.Count * 10 + 1];
             // The output always begins with a marker, even though key 0 leaves its tag slot
             // unwritten; with no line at all that marker is the only token, dropped below.
-            iAmTheNeedle[0] = "Polyline";
+            tokens[0] = "Polyline";
             foreach (var o in geometry.Keys)
             {
                 var loc = o * 5;
                 line ln = geometry[o];
                 if (float.IsNaN(ln.X1))
                 {
-                    iAmTheNeedle[loc] = "Polyline";
-                    iAmTheNeedle[loc + 1] = string.Empty;
-                    iAmTheNeedle[loc + 2] = string.Empty;
-                    iAmTheNeedle[loc + 3] = string.Empty;
-                    iAmTheNeedle[loc + 4] = string.Empty;
+                    tokens[loc] = "Polyline";
+                    tokens[loc + 1] = string.Empty;
+                    tokens[loc + 2] = string.Empty;
+                    tokens[loc + 3] = string.Empty;
+                    tokens[loc + 4] = string.Empty;
                 }
                 else
                 {
-                    iAmTheNeedle[loc + 1] = ln.X1.ToString();
-                    iAmTheNeedle[loc + 2] = ln.Y1.ToString();
-                    iAmTheNeedle[loc + 3] = ln.X2.ToString();
-                    iAmTheNeedle[loc + 4] = ln.Y2.ToString();
+                    tokens[loc + 1] = ln.X1.ToString();
+                    tokens[loc + 2] = ln.Y1.ToString();
+                    tokens[loc + 3] = ln.X2.ToString();
+                    tokens[loc + 4] = ln.Y2.ToString();
                 }
             }
-            iAmTheNeedle = iAmTheNeedle.Where(x => !string.IsNullOrEmpty(x)).ToArray();
+            tokens = tokens.Where(x => !string.IsNullOrEmpty(x)).ToArray();
             // Drops the last token. When the dictionary ends with a NaN separator, that token is
             // its trailing marker.
-            string[] result = iAmTheNeedle.Take(iAmTheNeedle.Length - 1).ToArray();
-            return result;
+            return tokens.Take(tokens.Length - 1).ToArray();
         }
         /// <summary>
         /// line is a struct, so the reversed copy has to be written back for the change to last.
