@@ -73,10 +73,10 @@ namespace simpleViewer
             {
                 XmlDocument doc = new XmlDocument();
                 doc.Load(Path.Combine(path, "init.xml"));
-                var mmfsize = doc.DocumentElement.SelectSingleNode("/Configuration/UI/mmf");
+                var node = doc.DocumentElement.SelectSingleNode("/Configuration/UI/mmf");
                 // The setting is in megabytes, e.g. 4 gives 4 * 1024 * 1024 = 4194304 bytes;
                 // values above 2047 throw OverflowException.
-                mmfSize = checked(int.Parse(mmfsize.InnerText) * 1024 * 1024);
+                mmfSize = checked(int.Parse(node.InnerText) * 1024 * 1024);
                 createMemoryMappedFile(mmapFile);               
             }
             
@@ -147,11 +147,11 @@ namespace simpleViewer
             {
                 using (var mmfStream = mmf.CreateViewStream())
                 {
-                    using (var br = new BinaryWriter(mmfStream))
+                    using (var writer = new BinaryWriter(mmfStream))
                     {
                         // BinaryWriter puts a variable-length size prefix before the UTF-8 bytes,
                         // so readMMF returns those prefix bytes as leading characters.
-                        br.Write(writeString);
+                        writer.Write(writeString);
                     }
                 }
             }
@@ -163,11 +163,11 @@ namespace simpleViewer
             {
                 using (var mmfStream = mmf.CreateViewStream())
                 {
-                    using (var br = new BinaryWriter(mmfStream))
+                    using (var writer = new BinaryWriter(mmfStream))
                     {
                         // The characters are written as UTF-8 with no size prefix, starting at
                         // offset 0.
-                        br.Write(value);
+                        writer.Write(value);
                     }
                 }
             }
@@ -181,17 +181,17 @@ namespace simpleViewer
                 // view.
                 if (length == 0)
                 {
-                    FileInfo fi1 = new FileInfo(mmapFile);
-                    length = checked((int)fi1.Length);
+                    FileInfo fileInfo = new FileInfo(mmapFile);
+                    length = checked((int)fileInfo.Length);
                 }
                 using (var mmfStream = mmf.CreateViewStream())
                 {
-                    using (var br = new BinaryWriter(mmfStream))
+                    using (var writer = new BinaryWriter(mmfStream))
                     {
-                        br.BaseStream.Seek(0, SeekOrigin.Begin);
-                        br.BaseStream.Write(new byte[length], 0, length);
+                        writer.BaseStream.Seek(0, SeekOrigin.Begin);
+                        writer.BaseStream.Write(new byte[length], 0, length);
                         // This returns the stream to the start after the zero bytes are written.
-                        br.BaseStream.Seek(0, SeekOrigin.Begin);
+                        writer.BaseStream.Seek(0, SeekOrigin.Begin);
                     }
                 }
             }

@@ -60,9 +60,9 @@ namespace sortvectorentities
                 xmldoc.Load(Path.Combine(path, "init.xml"));
 
                 // read the memory-mapped file size in megabytes
-                XmlNode plistNode = xmldoc.DocumentElement.SelectSingleNode("/Configuration/UI/mmf");
+                XmlNode node = xmldoc.DocumentElement.SelectSingleNode("/Configuration/UI/mmf");
                 // The configured value is in megabytes, so 4 becomes 4194304 bytes.
-                mmfSize = int.Parse(plistNode.InnerText) * 1024 * 1024;
+                mmfSize = int.Parse(node.InnerText) * 1024 * 1024;
                 createMemoryMappedFile(mmapFile);
             }
         }
@@ -160,8 +160,8 @@ namespace sortvectorentities
                 // Zero means the whole file, so the full file length is cleared.
                 if (length == 0)
                 {
-                    FileInfo e = new FileInfo(mmapFile);
-                    length =(int) e.Length;
+                    FileInfo fileInfo = new FileInfo(mmapFile);
+                    length =(int) fileInfo.Length;
                 }
                 using (MemoryMappedViewStream stream = mmfRead.CreateViewStream())
                 {
