@@ -43,8 +43,8 @@ namespace dllProxy
 
             // args[0] is resolved against the current directory, not the executable's folder.
             string dllPath = args[0];
-            string exepath = Directory.GetCurrentDirectory();
-            string file_path = Path.Combine(exepath, dllPath);
+            string workingDirectory = Directory.GetCurrentDirectory();
+            string file_path = Path.Combine(workingDirectory, dllPath);
             ptrDllHandle = LoadLibrary(file_path);
             if (ptrDllHandle == IntPtr.Zero)
             {
@@ -152,7 +152,7 @@ namespace dllProxy
 
                     if (fpath != string.Empty)
                     {
-                        StringBuilder addressdata = new StringBuilder();
+                        StringBuilder entityData = new StringBuilder();
                         bool result = buildEntities(new StringBuilder(fpath));
 
                         if (result)
@@ -162,7 +162,7 @@ namespace dllProxy
                             // entity is taken without advancing.
                             do
                             {
-                                addressdata.Append(Marshal.PtrToStringAnsi(returnEntity()));
+                                entityData.Append(Marshal.PtrToStringAnsi(returnEntity()));
 
                             } while (getNextEntity());
 
@@ -178,7 +178,7 @@ namespace dllProxy
                         string deltadatasize = deltadata.Length.ToString();
                         // Layout: "<delta length> <delta> <entity length> <entities>"; the lengths
                         // are char counts, not bytes.
-                        StringBuilder final = new StringBuilder(deltadatasize + " " + deltadata + " " + addressdata.Length.ToString() + " " + addressdata);
+                        StringBuilder final = new StringBuilder(deltadatasize + " " + deltadata + " " + entityData.Length.ToString() + " " + entityData);
                             mmf.writeMMF(final);
                         pipe.Close();
                         // The reply goes over a fresh connection because the peer closed its end
@@ -215,7 +215,7 @@ namespace dllProxy
                     // The size comes from the delta length alone, smaller than the written text
                     // with its prefix and count, so writing relies on the file already being
                     // larger.
-                    MMF mmf = new MMF("mmap.dat", (int)deltadata.Length);
+                    MMF mmf = new MMF("mmap.dat", deltadata.Length);
                     string final = deltadatasize + " " + deltadata;
                     Console.WriteLine(final);
                     mmf.writeMMF(new StringBuilder(final));
