@@ -27,7 +27,7 @@ namespace simpleViewer
 
         static transformImageInit tII;
         byte[] prevImageByte;
-        int xx = 0;
+        int polylinesSinceRender = 0;
         double scale, deltaX, deltaY;
         double viewerWidth, viewerHeight, printWidth, printHeight;
         long count, entityCount;
@@ -177,7 +177,7 @@ namespace simpleViewer
             {
                 try
                 {
-                    double point = Convert.ToDouble(data.ToString());
+                    double point = Convert.ToDouble(data);
                     XY.Add(point);
                 }
                 catch
@@ -673,8 +673,7 @@ namespace simpleViewer
             }
          
                 bezier = new List<float>();
-                // A leading 1 is the BEZIER value of geomType.
-                bezier.Add((float)1);
+                bezier.Add((float)geomType.BEZIER);
                 bezier.Add(x1);
                 bezier.Add(y1);
                 bezier.Add(x2);
@@ -902,8 +901,8 @@ namespace simpleViewer
                 {        
                     line = new List<float>();
                     line.Add((float)geomType.LINE);
-                    line.Add((float)X);
-                    line.Add((float)Y);
+                    line.Add(X);
+                    line.Add(Y);
                     entCount++;
                 }
 
@@ -913,8 +912,8 @@ namespace simpleViewer
                     line.Add((float)geomType.LINE);
                     line.Add(prevX);
                     line.Add(prevY);
-                    line.Add((float)X);
-                    line.Add((float)Y);
+                    line.Add(X);
+                    line.Add(Y);
                     
                     prevX = X;
                     prevY = Y;
@@ -929,8 +928,8 @@ namespace simpleViewer
                     // The second point completes the segment opened by the first point.
                     if((entCount == 1))
                     {
-                        line.Add((float)X);
-                        line.Add((float)Y);
+                        line.Add(X);
+                        line.Add(Y);
                         prevX = X;
                         prevY = Y;
                         
@@ -941,8 +940,8 @@ namespace simpleViewer
                         line.Add((float)geomType.LINE);
                         line.Add(prevX);
                         line.Add(prevY);
-                        line.Add((float)X);
-                        line.Add((float)Y);
+                        line.Add(X);
+                        line.Add(Y);
                         prevX = X;
                         prevY = Y;
                         
@@ -978,10 +977,10 @@ namespace simpleViewer
                     }
 
                     
-                    xx++;
+                    polylinesSinceRender++;
                     if (render)
                     {
-                        xx = 0;
+                        polylinesSinceRender = 0;
                     }
                     lp.Clear();
                 }
@@ -1040,9 +1039,6 @@ namespace simpleViewer
                 g.DrawImage(arcPartialImage, new Point(0, 0));                
                 g.DrawImage(bezierPartialImage, new Point(0, 0));
             }
-
-            Dictionary<string, bool> flipProxies = Form1.getVFlipDictionary();
-
 
             pb.Image = tempInitialBmp;
             panel.Controls.Add(pb);

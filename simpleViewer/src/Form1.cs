@@ -21,7 +21,6 @@ namespace simpleViewer
     {
         // Inset of the fitted drawing when Options' "Use Margin Padding" is on.
         const int marginPadding = 20;
-        static Dictionary<string, bool> vFlipDictionary = new Dictionary<string, bool>();
         Draw draw;
         Form3 optionsForm;
         dragRectangle overlay;
@@ -56,11 +55,6 @@ namespace simpleViewer
         public void setOptionsFormToNull()
         {
             optionsForm = null;
-        }
-
-        public static Dictionary<string, bool> getVFlipDictionary()
-        {
-            return vFlipDictionary;
         }
 
         /// <summary>
