@@ -32,11 +32,11 @@ namespace simpleViewer
             InitializeComponent();
             panel = parent.returnPanel();
 
-            string thisexe = Application.StartupPath;
+            string startupPath = Application.StartupPath;
             XmlDocument xDoc = new XmlDocument();
             // Load throws if init.xml is missing or not well-formed, so the dialog cannot be built
             // without it.
-            xDoc.Load(Path.Combine(thisexe, "init.xml"));
+            xDoc.Load(Path.Combine(startupPath, "init.xml"));
 
             // Children of the first Configuration/UI element are matched with Contains, so any
             // name containing "text" sets the text, and likewise for the others.
@@ -112,17 +112,17 @@ namespace simpleViewer
                     }
                     if (nodeName.Contains("fontname"))
                     {
-                        if (nodeInnerText.ToString().Length > 0)
+                        if (nodeInnerText.Length > 0)
                         {
                             // Only the family is kept from here; the size stays 12 unless a
                             // fontsize element follows.
-                            Font fnt = new Font(nodeInnerText.ToString(), 12);
+                            Font fnt = new Font(nodeInnerText, 12);
                             txtAnnotate.Font = fnt;
                         }
                     }
                     if (nodeName.Contains("fontsize"))
                     {
-                        if (nodeInnerText.ToString().Length > 0)
+                        if (nodeInnerText.Length > 0)
                         {
                             // Rebuilt from the family alone, so the style resets to Regular;
                             // element order in the file decides which setting wins. float.Parse
@@ -134,11 +134,11 @@ namespace simpleViewer
                     }
                     if (nodeName.Contains("fontstyle"))
                     {
-                        if (nodeInnerText.ToString().Length > 0)
+                        if (nodeInnerText.Length > 0)
                         {
                             // Compared in lower case, so the words buttonOK writes
                             // (Font.Style.ToString()) match too; the size stays as read.
-                            string fStyle = nodeInnerText.ToString().ToLowerInvariant();
+                            string fStyle = nodeInnerText.ToLowerInvariant();
                             if (fStyle == "regular")
                             {
                                 Font fnt = new Font(txtAnnotate.Font.FontFamily, txtAnnotate.Font.Size, FontStyle.Regular);
@@ -355,17 +355,17 @@ namespace simpleViewer
             }
             if (rdo.Name == "rdoUR")
             {
-                textbox.Left = panel.Right - (int)(((PointF)textSize).X);
+                textbox.Left = panel.Right - (int)textSize.Width;
                 textbox.Top = 10;
             }
             if (rdo.Name == "rdoCR")
             {
-                textbox.Left = panel.Right - (int)(((PointF)textSize).X);
+                textbox.Left = panel.Right - (int)textSize.Width;
                 textbox.Top = middleheight;
             }
             if (rdo.Name == "rdoLR")
             {
-                textbox.Left = panel.Right - (int)(((PointF)textSize).X);
+                textbox.Left = panel.Right - (int)textSize.Width;
                 // Example: panel 600 high, 20 px font gives Top 570; with the 30 px box height its
                 // bottom meets the panel's bottom edge.
                 textbox.Top = panel.Height - textbox.Font.Height - 10;
@@ -404,22 +404,22 @@ namespace simpleViewer
             panelIsDirty = true;
             btnApply_Click(sender, e);
             XmlDocument xDoc = new XmlDocument();
-            string thisexe = Application.StartupPath;
-            xDoc.Load(thisexe + "/init.xml");
+            string startupPath = Application.StartupPath;
+            xDoc.Load(startupPath + "/init.xml");
 
             // Only SelectedPaths, ProcessCollection and the rebuilt UI are written back, in that
             // order; any other element under Configuration is not kept.
-            XmlNode xnode = xDoc.SelectSingleNode("//SelectedPaths");
-            string xnodestring = xnode.OuterXml;
+            XmlNode selectedPathsNode = xDoc.SelectSingleNode("//SelectedPaths");
+            string selectedPathsXml = selectedPathsNode.OuterXml;
 
-            XmlNode ynode = xDoc.SelectSingleNode("//ProcessCollection");
-            string ynodestring = ynode.OuterXml;
+            XmlNode processCollectionNode = xDoc.SelectSingleNode("//ProcessCollection");
+            string processCollectionXml = processCollectionNode.OuterXml;
 
-            XmlNode znode = xDoc.SelectSingleNode("//UI");
-            string znodestring = znode.OuterXml;
+            XmlNode uiNode = xDoc.SelectSingleNode("//UI");
+            string uiXml = uiNode.OuterXml;
 
             XmlDocument childXML = new XmlDocument();
-            childXML.LoadXml(znodestring);
+            childXML.LoadXml(uiXml);
             XmlNodeList nodes = childXML.SelectNodes("/UI");
             foreach (XmlNode childnode in nodes)
             {
@@ -472,11 +472,11 @@ namespace simpleViewer
             // File.OpenWrite does not truncate, so when the new text is shorter than the old file,
             // old bytes stay after it; the read-back below cuts them off. The declaration and the
             // opening <Configuration> tag are left out here and added by the final write.
-            using (FileStream fs = File.OpenWrite(thisexe + "/init.xml"))
+            using (FileStream fs = File.OpenWrite(startupPath + "/init.xml"))
             {
-                Byte[] info = new UTF8Encoding(true).GetBytes(xnodestring);
+                Byte[] info = new UTF8Encoding(true).GetBytes(selectedPathsXml);
                 fs.Write(info, 0, info.Length);
-                info = new UTF8Encoding(true).GetBytes(ynodestring);
+                info = new UTF8Encoding(true).GetBytes(processCollectionXml);
                 fs.Write(info, 0, info.Length);
                 info = new UTF8Encoding(true).GetBytes(childnodestring.ToString());
                 fs.Write(info, 0, info.Length);
@@ -485,7 +485,7 @@ namespace simpleViewer
             }
             string initfile = "";
             string removeStr;
-            using (StreamReader sr = new StreamReader(thisexe + "/init.xml"))
+            using (StreamReader sr = new StreamReader(startupPath + "/init.xml"))
             {
                 initfile = sr.ReadToEnd();
                 // The first </Configuration> is the one just written, so Remove drops only
@@ -495,7 +495,7 @@ namespace simpleViewer
                 removeStr = initfile.Remove(foundIndex);
                 removeStr += "</Configuration>";
             }
-            File.WriteAllText(thisexe + "/init.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?>" + "<Configuration>" + removeStr);
+            File.WriteAllText(startupPath + "/init.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?>" + "<Configuration>" + removeStr);
             parent.setOptionsFormToNull();
             Close();
 
