@@ -12,7 +12,7 @@ namespace simpleViewer
         private int chunkSize = 40000;
         private int chunks;
         private int totalLength;
-        private List<string>[] chunkedEnities;
+        private List<string>[] chunkedEntities;
 
 
         //constructor
@@ -23,7 +23,7 @@ namespace simpleViewer
             // A slot for each 95% of a chunk, the shortest a cut leaves, and two extra for the final
             // partial chunk; e.g. 100,000 lines gives 4 slots.
             this.chunks = str.Length / (int)(0.95 * this.chunkSize) + 2;
-            this.chunkedEnities = new List<string>[this.chunks];
+            this.chunkedEntities = new List<string>[this.chunks];
             // Files shorter than one chunk are not split, and every slot in the returned array
             // stays null.
             if (this.totalLength < this.chunkSize)
@@ -35,7 +35,7 @@ namespace simpleViewer
         }
         public List<string>[] returnList()
         {
-            return this.chunkedEnities;
+            return this.chunkedEntities;
         }
 
         public void split()
@@ -69,7 +69,7 @@ namespace simpleViewer
                     //this checks if the end of the file is reached and performs the last action and returns
                     if (ch >= this.totalLength)
                     {
-                        this.chunkedEnities[j] = this.reducedFileString.Skip(count).Take(this.totalLength - 1).ToList<string>();
+                        this.chunkedEntities[j] = this.reducedFileString.Skip(count).Take(this.totalLength - 1).ToList<string>();
                         return;
                     }
                     // Cuts only after 95% of a chunk, at a line containing a shape name, or at the
@@ -78,7 +78,7 @@ namespace simpleViewer
                     if (i > lowerLimit && ch < this.totalLength && this.entities.Any(this.reducedFileString[ch].Contains)
                         || i == this.chunkSize - 1)
                     {
-                        this.chunkedEnities[j] = this.reducedFileString.Skip(count).Take(i).ToList<string>();
+                        this.chunkedEntities[j] = this.reducedFileString.Skip(count).Take(i).ToList<string>();
                         // Adds the lines not taken, so the next chunk starts at the shape line
                         // itself.
                         offset = offset + (this.chunkSize - i);
