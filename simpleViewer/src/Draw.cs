@@ -658,7 +658,7 @@ namespace simpleViewer
             {
                 using (Graphics g = Graphics.FromImage(bezierPartialImage))
                 {
-                    using (Pen printerPen = new Pen(drawingPenColor, 3))
+                    using (Pen bezierPen = new Pen(drawingPenColor, 3))
                     {
                         if (bool_smoothingMode) { g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias; }
 
