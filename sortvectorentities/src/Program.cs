@@ -471,13 +471,13 @@ namespace sortvectorentities
                         if (atStart == 0)
                         {
                             chain.Add(geom[next]);
-                            if (!(chain[chain.Count - 1] == tip))
+                            if (chain[chain.Count - 1] != tip)
                                 swap(ref chain, chain.Count - 1);
                         }
                         else
                         {
                             chain.Insert(0, geom[next]);
-                            if (!(tip == chain[0]))
+                            if (tip != chain[0])
                                 swap(ref chain, 0);
                         }
                     }
